@@ -1,9 +1,9 @@
 /*
  * Applies the tentacle removal surgery to a pawn. It refuses with a message if the pawn already
- * carries the torn-off hediff or has no tentacles hediff; otherwise it adds the torn-off hediff, a
- * five-day mood memory and a stack of material beside the pawn, posts a success message and
- * finally runs the base recipe logic. Each missing def is checked separately, so one absent def
- * skips only its own step.
+ * carries the torn-off hediff or has no tentacles hediff; otherwise it removes the tentacles, adds
+ * the torn-off hediff, a five-day mood memory and a stack of material beside the pawn, posts a
+ * success message and finally runs the base recipe logic. Each missing def is checked separately,
+ * so one absent def skips only its own step.
  */
 using System.Collections.Generic;
 using Verse;
@@ -33,13 +33,13 @@ namespace TearOffTentacles
             // before changing anything.
             if (tentaclesHediff == null) { Log.Error("Cinder_UncontrollableTentacles Def not found!"); return; }
 
-            // Only presence matters here; the found instance is not changed.
             Hediff currentTentacles = pawn.health.hediffSet.GetFirstHediffOfDef(tentaclesHediff);
             if (currentTentacles == null)
             {
                 Messages.Message("TOT_NoTentaclesToRemove".Translate(pawn.LabelShort), pawn, MessageTypeDefOf.RejectInput);
                 return;
             }
+            pawn.health.RemoveHediff(currentTentacles);
 
             // 4. 「切断済み」を付与
             if (botMenHediff != null && !pawn.health.hediffSet.HasHediff(botMenHediff))

@@ -28,7 +28,7 @@ public class TentacleTests
     {
         Give(Tentacles);
         Operate();
-        Assert.True(Has(TornOff));
+        Assert.Equal((false, true), (Has(Tentacles), Has(TornOff)));
         Thought_Memory memory = Assert.Single(pawn.needs.mood.thoughts.memories.Memories);
         Assert.Equal(("Cinder_PluckedTentacles", 300000), (memory.def.defName, memory.durationTicksOverride));
         Thing polymer = Assert.Single(pawn.Map.things);
@@ -82,7 +82,7 @@ public class TentacleTests
         ModLoader.Defs.Remove((type, defName));
         Operate();
         Assert.Equal($"[Error] {defName} {error}\n{Success}", Said);
-        Assert.Equal((2, memories, things), Counts);
+        Assert.Equal((1, memories, things), Counts);
     }
 
     [Fact]
