@@ -19,9 +19,9 @@ namespace TearOffTentacles
             if (pawn?.health?.hediffSet == null) return;
 
             // 2. 切断済みチェック
-            HediffDef botMenHediff = DefDatabase<HediffDef>.GetNamed("Cinder_UncontrollableTentacles_TornOff", false);
+            HediffDef tornOffHediff = DefDatabase<HediffDef>.GetNamed("Cinder_UncontrollableTentacles_TornOff", false);
             // If the torn-off def is missing, this check is skipped and the surgery continues.
-            if (botMenHediff != null && pawn.health.hediffSet.HasHediff(botMenHediff))
+            if (tornOffHediff != null && pawn.health.hediffSet.HasHediff(tornOffHediff))
             {
                 Messages.Message("TOT_TentaclesAlreadyRemoved".Translate(pawn.LabelShort), pawn, MessageTypeDefOf.RejectInput);
                 return;
@@ -42,12 +42,12 @@ namespace TearOffTentacles
             pawn.health.RemoveHediff(currentTentacles);
 
             // 4. 「切断済み」を付与
-            if (botMenHediff != null && !pawn.health.hediffSet.HasHediff(botMenHediff))
+            if (tornOffHediff != null && !pawn.health.hediffSet.HasHediff(tornOffHediff))
             {
                 // Passing no body part attaches the hediff to the whole body.
-                Hediff newBotMen = HediffMaker.MakeHediff(botMenHediff, pawn);
+                Hediff newTornOff = HediffMaker.MakeHediff(tornOffHediff, pawn);
                 // 3つの引数(hediff, part, dinfo)を渡して正確に呼び出す
-                pawn.health.AddHediff(newBotMen, null, null);
+                pawn.health.AddHediff(newTornOff, null, null);
             }
             
             //5. 快適さ低下のデバフ(思考)
