@@ -77,10 +77,9 @@ namespace TearOffTentacles
             ThingDef polymerDef = DefDatabase<ThingDef>.GetNamed("Cinder_AmorphousPolymer", false);
             if (polymerDef != null)
             {
-                int count = 75;
                 // One stack of 75 is built and placed at or near the pawn's cell.
                 Thing dropped = ThingMaker.MakeThing(polymerDef);
-                dropped.stackCount = count;
+                dropped.stackCount = 75;
                 GenPlace.TryPlaceThing(dropped, pawn.Position, pawn.Map, ThingPlaceMode.Near);
             }
             else
